@@ -7,7 +7,6 @@ using DevExpress.Xpo;
 using Newtonsoft.Json.Linq;
 using GALNOREL.ClientData.DataAccess.Model;
 using GALNOREL.ClientData.Model;
-using GALNOREL.ClientData.Model.Enum;
 
 namespace GALNOREL.ClientData.Services.API
 {
