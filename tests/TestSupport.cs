@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -41,12 +42,29 @@ namespace GALNOREL.ClientData.Tests
             return new Session().Query<T>().ToList();
         }
 
+        /// <summary>
+        /// Shows the form on this thread, which then runs what the UI posts (an awaited
+        /// continuation) while PumpUntil pumps. Mono's WinForms context would post to the thread
+        /// of the first test that made one.
+        /// </summary>
         public static Form Show(Form form)
         {
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             form.Show();
             Application.DoEvents();
+            SynchronizationContext.SetSynchronizationContext(Posted);
             return form;
+        }
+
+        private static readonly PostedContext Posted = new PostedContext();
+
+        private class PostedContext : SynchronizationContext
+        {
+            public readonly ConcurrentQueue<Action> Queue = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                Queue.Enqueue(() => callback(state));
+            }
         }
 
         public static T Find<T>(Control root, Func<T, bool> match = null) where T : Control
@@ -63,6 +81,10 @@ namespace GALNOREL.ClientData.Tests
             {
                 Assert.True(DateTime.Now < end, "timed out");
                 Application.DoEvents();
+                while (Posted.Queue.TryDequeue(out var posted))
+                {
+                    posted();
+                }
                 Thread.Sleep(10);
             }
         }
