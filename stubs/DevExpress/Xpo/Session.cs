@@ -142,26 +142,18 @@ namespace DevExpress.Xpo
                 return obj;
             }
 
-            var loading = Loading;
-            Loading = true;
-            try
+            WhileLoading(() =>
             {
                 _objects[key] = obj = (XPObject)Activator.CreateInstance(type, this);
-            }
-            finally
-            {
-                Loading = loading;
-            }
-            obj.Oid = oid;
-            Read(obj, record);
+                obj.Oid = oid;
+                Read(obj, record);
+            });
             return obj;
         }
 
         private void Read(XPObject obj, Dictionary<string, object> record)
         {
-            var loading = Loading;
-            Loading = true;
-            try
+            WhileLoading(() =>
             {
                 foreach (var property in PersistentProperties(obj.GetType()))
                 {
@@ -170,6 +162,19 @@ namespace DevExpress.Xpo
                         ? GetObject(property.PropertyType, (int)value)
                         : value);
                 }
+            });
+        }
+
+        /// <summary>
+        /// Objects made or filled while loading are neither new nor changed.
+        /// </summary>
+        private void WhileLoading(Action action)
+        {
+            var loading = Loading;
+            Loading = true;
+            try
+            {
+                action();
             }
             finally
             {
