@@ -30,8 +30,9 @@ namespace GALNOREL.ClientData.Controls
         {
             try
             {
-                // Each reload binds the grid to a collection from a fresh session. The Progress
-                // column gets a 0–100 bar.
+                // Each reload binds the grid to a collection from a fresh session, disposing the
+                // previous one. The Progress column gets a 0–100 bar, replacing the previous one.
+                _session?.Dispose();
                 _session = new Session();
                 Accounts = new XPCollection<UserAccount>(_session);
                 gridControl.DataSource = Accounts;
@@ -40,6 +41,7 @@ namespace GALNOREL.ClientData.Controls
                     Minimum = 0,
                     Maximum = 100
                 };
+                gridControl.RepositoryItems.Clear();
                 gridControl.RepositoryItems.Add(progressItem);
                 gridView.Columns["Progress"].ColumnEdit = progressItem;
             }

@@ -89,11 +89,19 @@ namespace GALNOREL.ClientData.Services.API
             var retry = 0;
             HttpResponseMessage response = null;
 
-            // Up to Retry (3) attempts in all, sending the same request message each time; only
-            // 504 and 503 wait and retry, and any other failure status ends the loop at once.
+            // Up to Retry (3) attempts in all; only 504 and 503 wait and retry, and any other
+            // failure status ends the loop at once. A request message can be sent only once, so
+            // each attempt sends a copy, with the body read before the first send.
+            var body = requestRules.Content == null ? null : await requestRules.Content.ReadAsByteArrayAsync();
             while (retry < Retry)
             {
-                response = await Client.SendAsync(requestRules);
+                var request = new HttpRequestMessage(requestRules.Method, requestRules.RequestUri);
+                if (body != null)
+                {
+                    request.Content = new ByteArrayContent(body);
+                    request.Content.Headers.ContentType = requestRules.Content.Headers.ContentType;
+                }
+                response = await Client.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     return response.Content.ReadAsStringAsync().Result;
@@ -169,43 +177,49 @@ namespace GALNOREL.ClientData.Services.API
                 // save before starting the next keeps at most one save in flight and keeps pages
                 // saved in order.
                 var task = Task.CompletedTask;
-                while (true)
+                try
                 {
-                    TaskToken.CancelToken.ThrowIfCancellationRequested();
-
-                    SetStatus($"Syncing {ApiName}, {current}");
-                    var url = $"{baseUrl}&result_per_page={Limit}&page={current}";
-
-                    var requestRules = new HttpRequestMessage(HttpMethod.Get, url);
-
-                    var response = await MakeApiRequestAsync(requestRules);
-
-                    var json = JsonService.Deserialize(response);
-                    if (json.success == false)
+                    while (true)
                     {
-                        throw new Exception($"API returned with error code:{json.error_code}");
-                    }
-                    // A page with total 0 skips the save but still follows has_more, so paging
-                    // stops only when the service says there is nothing left.
-                    bool hasMore = json.has_more;
-                    int count = json.data.total;
+                        TaskToken.CancelToken.ThrowIfCancellationRequested();
 
-                    if (count > 0)
-                    {
-                        await task;
-                        task = SaveDataAsync(json.data.rows);
-                    }
+                        SetStatus($"Syncing {ApiName}, {current}");
+                        var url = $"{baseUrl}&result_per_page={Limit}&page={current}";
 
-                    if (!hasMore)
-                    {
-                        break;
+                        var requestRules = new HttpRequestMessage(HttpMethod.Get, url);
+
+                        var response = await MakeApiRequestAsync(requestRules);
+
+                        var json = JsonService.Deserialize(response);
+                        if (json.success == false)
+                        {
+                            throw new Exception($"API returned with error code:{json.error_code}");
+                        }
+                        // A page with total 0 skips the save but still follows has_more, so paging
+                        // stops only when the service says there is nothing left.
+                        bool hasMore = json.has_more;
+                        int count = json.data.total;
+
+                        if (count > 0)
+                        {
+                            await task;
+                            task = SaveDataAsync(json.data.rows);
+                        }
+
+                        if (!hasMore)
+                        {
+                            break;
+                        }
+                        current++;
                     }
-                    current++;
                 }
-
-                // The last page's save is still pending when the loop ends, so it must finish
-                // before SaveLastRun records the run as complete.
-                await task;
+                finally
+                {
+                    // The last page's save is still pending when the loop ends, or when a later
+                    // page fails, so it must finish before SaveLastRun records the run as complete
+                    // or the commit below runs, and its errors are not lost.
+                    await task;
+                }
 
                 SaveLastRun();
 

@@ -93,45 +93,54 @@ namespace GALNOREL.ClientData.Services.API
             SetStatus($"Syncing {ApiName}", true);
             var saveTask = Task.CompletedTask;
 
-            while (true)
+            try
             {
-                TaskToken.CancelToken.ThrowIfCancellationRequested();
-
-                SetStatus($"Syncing {ApiName}, (New) {current}", false);
-                string request = $"{baseUrl}&result_per_page={Limit}&page={current}";
-
-                var httpRequest = new HttpRequestMessage(HttpMethod.Get, request);
-
-                var content = await MakeApiRequestAsync(httpRequest);
-
-                dynamic json = JsonService.Deserialize(content);
-
-                if (json.success == false)
+                while (true)
                 {
-                    throw new Exception($"API returned with error code:{json.error_code}");
+                    TaskToken.CancelToken.ThrowIfCancellationRequested();
+
+                    SetStatus($"Syncing {ApiName}, (New) {current}", false);
+                    string request = $"{baseUrl}&result_per_page={Limit}&page={current}";
+
+                    var httpRequest = new HttpRequestMessage(HttpMethod.Get, request);
+
+                    var content = await MakeApiRequestAsync(httpRequest);
+
+                    dynamic json = JsonService.Deserialize(content);
+
+                    if (json.success == false)
+                    {
+                        throw new Exception($"API returned with error code:{json.error_code}");
+                    }
+
+                    var hasMore = (bool)json.has_more;
+
+                    if ((int)json.data.total > 0)
+                    {
+                        // Only one save runs at a time: the previous page's save is awaited before the
+                        // next starts, so each page's save overlaps the next HTTP request and
+                        // CurrentLastId and IsNewDataSynced are not written by two saves at once.
+                        await saveTask;
+                        saveTask = SaveDataAsync(json.data.rows, false);
+                    }
+
+                    // IsNewDataSynced is set inside the save just started, which is not awaited here,
+                    // so the stop may be seen one page later than the page that set it.
+                    if (!hasMore || IsNewDataSynced== true)
+                    {
+                        break;
+                    }
+
+                    current++;
                 }
-
-                var hasMore = (bool)json.has_more;
-
-                if ((int)json.data.total > 0)
-                {
-                    // Only one save runs at a time: the previous page's save is awaited before the
-                    // next starts, so each page's save overlaps the next HTTP request and
-                    // CurrentLastId and IsNewDataSynced are not written by two saves at once.
-                    await saveTask;
-                    saveTask = SaveDataAsync(json.data.rows, false);
-                }
-
-                // IsNewDataSynced is set inside the save just started, which is not awaited here,
-                // so the stop may be seen one page later than the page that set it.
-                if (!hasMore || IsNewDataSynced== true)
-                {
-                    break;
-                }
-
-                current++;
             }
-            await saveTask;
+            finally
+            {
+                // Also awaited when a later page fails or is cancelled, so the save in flight
+                // does not commit Uow at the same time as the caller's commit, and its errors
+                // are not lost.
+                await saveTask;
+            }
         }
 
         public override async Task SaveDataAsync(dynamic data, bool saveLastRun = true)

@@ -56,7 +56,7 @@ namespace DevExpress.Xpo
     /// Holds its own copies of the committed objects, one per Oid. A plain Session writes an object
     /// when it is saved and deletes it at once.
     /// </summary>
-    public class Session
+    public class Session : IDisposable
     {
         internal readonly InMemoryDataLayer Layer;
         internal bool Loading;
@@ -95,6 +95,17 @@ namespace DevExpress.Xpo
         internal static IEnumerable<PropertyInfo> PersistentProperties(Type type)
         {
             return type.GetProperties().Where(p => p.CanRead && p.GetSetMethod() != null && !p.IsDefined(typeof(NonPersistentAttribute), true));
+        }
+
+        /// <summary>
+        /// Drops this session's copies of the committed objects.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (Layer)
+            {
+                _objects.Clear();
+            }
         }
 
         internal void Reload(XPObject obj)
@@ -186,7 +197,7 @@ namespace DevExpress.Xpo
     /// <summary>
     /// Keeps every new, changed and deleted object until CommitChanges writes them together.
     /// </summary>
-    public class UnitOfWork : Session, IDisposable
+    public class UnitOfWork : Session
     {
         private readonly HashSet<XPObject> _changed = new HashSet<XPObject>();
         private readonly HashSet<XPObject> _deleted = new HashSet<XPObject>();
@@ -233,10 +244,6 @@ namespace DevExpress.Xpo
         {
             CommitChanges();
             return Task.CompletedTask;
-        }
-
-        public void Dispose()
-        {
         }
     }
 
