@@ -84,7 +84,7 @@ namespace GALNOREL.ClientData.Services.API
             TaskToken.ReportProgress();
         }
 
-        public async Task<string> MakeApiRequestAsync(HttpRequestMessage requestRules)
+        public async Task<string> MakeApiRequestAsync(HttpRequestMessage request)
         {
             var retry = 0;
             HttpResponseMessage response = null;
@@ -92,16 +92,16 @@ namespace GALNOREL.ClientData.Services.API
             // Up to Retry (3) attempts in all; only 504 and 503 wait and retry, and any other
             // failure status ends the loop at once. A request message can be sent only once, so
             // each attempt sends a copy, with the body read before the first send.
-            var body = requestRules.Content == null ? null : await requestRules.Content.ReadAsByteArrayAsync();
+            var body = request.Content == null ? null : await request.Content.ReadAsByteArrayAsync();
             while (retry < Retry)
             {
-                var request = new HttpRequestMessage(requestRules.Method, requestRules.RequestUri);
+                var requestCopy = new HttpRequestMessage(request.Method, request.RequestUri);
                 if (body != null)
                 {
-                    request.Content = new ByteArrayContent(body);
-                    request.Content.Headers.ContentType = requestRules.Content.Headers.ContentType;
+                    requestCopy.Content = new ByteArrayContent(body);
+                    requestCopy.Content.Headers.ContentType = request.Content.Headers.ContentType;
                 }
-                response = await Client.SendAsync(request);
+                response = await Client.SendAsync(requestCopy);
                 if (response.IsSuccessStatusCode)
                 {
                     return response.Content.ReadAsStringAsync().Result;
@@ -138,15 +138,15 @@ namespace GALNOREL.ClientData.Services.API
                 return Token;
             }
 
-            var requestRules = new HttpRequestMessage(HttpMethod.Post, "/csi/api/?action=manuallogin")
+            var request = new HttpRequestMessage(HttpMethod.Post, "/csi/api/?action=manuallogin")
             {
                 Content = new StringContent($"username={Uri.EscapeDataString(User.UserName ?? string.Empty)}&password={Uri.EscapeDataString(User.Password ?? string.Empty)}", Encoding.UTF8, "application/x-www-form-urlencoded")
             };
             // Resets Content-Type to the bare form type, replacing the header StringContent built
             // from the encoding argument.
-            requestRules.Content.Headers.Remove("Content-Type");
-            requestRules.Content.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
-            var json = JsonService.Deserialize(await MakeApiRequestAsync(requestRules));
+            request.Content.Headers.Remove("Content-Type");
+            request.Content.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+            var json = JsonService.Deserialize(await MakeApiRequestAsync(request));
             // A missing uid means the login was refused; the service's reason is put in the
             // message.
             if (json.uid == null)
@@ -186,9 +186,9 @@ namespace GALNOREL.ClientData.Services.API
                         SetStatus($"Syncing {ApiName}, {current}");
                         var url = $"{baseUrl}&result_per_page={Limit}&page={current}";
 
-                        var requestRules = new HttpRequestMessage(HttpMethod.Get, url);
+                        var request = new HttpRequestMessage(HttpMethod.Get, url);
 
-                        var response = await MakeApiRequestAsync(requestRules);
+                        var response = await MakeApiRequestAsync(request);
 
                         var json = JsonService.Deserialize(response);
                         if (json.success == false)

@@ -100,11 +100,11 @@ namespace GALNOREL.ClientData.Services.API
                     TaskToken.CancelToken.ThrowIfCancellationRequested();
 
                     SetStatus($"Syncing {ApiName}, (New) {current}", false);
-                    string request = $"{baseUrl}&result_per_page={Limit}&page={current}";
+                    string url = $"{baseUrl}&result_per_page={Limit}&page={current}";
 
-                    var httpRequest = new HttpRequestMessage(HttpMethod.Get, request);
+                    var request = new HttpRequestMessage(HttpMethod.Get, url);
 
-                    var content = await MakeApiRequestAsync(httpRequest);
+                    var content = await MakeApiRequestAsync(request);
 
                     dynamic json = JsonService.Deserialize(content);
 
