@@ -12,7 +12,7 @@ namespace GALNOREL.ClientData.Services.API
 {
     class DeviceApi : BaseApi
     {
-        #region Override Fiels
+        #region Override Fields
 
         public override string ApiValue { get; } = "device";
         public override string ApiName { get; } = "Device";
@@ -22,7 +22,7 @@ namespace GALNOREL.ClientData.Services.API
         public int DeviceLastId;
         public int CurrentLastId;
         public bool IsNewDataSynced = false;
-        #endregion Override Fiels
+        #endregion Override Fields
 
         #region Constructor
 
@@ -82,7 +82,7 @@ namespace GALNOREL.ClientData.Services.API
         {
             TaskToken.CancelToken.ThrowIfCancellationRequested();
 
-            SetStatus($"Getting token", true);
+            SetStatus("Getting token", true);
 
             var token = await GetToken();
 
@@ -126,7 +126,7 @@ namespace GALNOREL.ClientData.Services.API
 
                     // IsNewDataSynced is set inside the save just started, which is not awaited here,
                     // so the stop may be seen one page later than the page that set it.
-                    if (!hasMore || IsNewDataSynced== true)
+                    if (!hasMore || IsNewDataSynced)
                     {
                         break;
                     }

@@ -18,20 +18,20 @@ namespace GALNOREL.ClientData.Services.API
 
         public DeviceHistoryApi(UserAccount user, TaskToken taskToken) : base(user, taskToken)
         {
-            var currentTime = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
+            var toDate = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd");
             if (user.DeviceHistoryLastRun != DateTime.MinValue)
             {
-                DateValue = $"&from_date={user.DeviceHistoryLastRun.AddDays(-1):yyyy-MM-dd}&to_date={currentTime}";
+                DateValue = $"&from_date={user.DeviceHistoryLastRun.AddDays(-1):yyyy-MM-dd}&to_date={toDate}";
             }
         }
 
-        public override async Task SaveDataAsync(object data, bool saveLastRun = true)
+        public override async Task SaveDataAsync(dynamic data, bool saveLastRun = true)
         {
             var latestTime = DateTime.MinValue;
             using(var uow = new UnitOfWork())
             {
                 var currentUser = uow.Query<UserAccount>().First(x => x.Oid == User.Oid);
-                foreach (var item in (dynamic)data)
+                foreach (var item in data)
                 {
                     latestTime = await CreateIfNotExistAsync(item, uow, currentUser);
                 }
