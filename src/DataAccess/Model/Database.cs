@@ -500,9 +500,9 @@ namespace GALNOREL.ClientData.DataAccess.Model
         public bool Exist()
         {
             // Uses the default session and loads the accounts to compare in memory.
-            using (var session = new XPCollection<UserAccount>())
+            using (var accounts = new XPCollection<UserAccount>())
             {
-                if (session.Any(user =>
+                if (accounts.Any(user =>
                     user.UserName.Equals(UserName, StringComparison.InvariantCultureIgnoreCase) &&
                     user.SiteUrl.Equals(SiteUrl, StringComparison.InvariantCultureIgnoreCase) && user.Oid != Oid))
                 {
