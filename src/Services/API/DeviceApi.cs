@@ -198,7 +198,7 @@ namespace GALNOREL.ClientData.Services.API
 
             // Once the new-device pass reached known ids, the stored DeviceLastId is left as it
             // was; otherwise the highest id seen is saved, creating the record on the first run.
-            if (IsNewDataSynced == false)
+            if (!IsNewDataSynced)
             {
                 var deviceLastId = Uow.Query<PropertyValue>().FirstOrDefault(x => x.Property == "DeviceLastId" && x.UserAccount.Oid == UowUserAccount.Oid);
 
